@@ -62,7 +62,7 @@ namespace ImageOpen
 			//Getting version from AssemblyInfo
 			try
 			{
-				Assembly curAssembly = Assembly.LoadFrom(Application.StartupPath + "\\ImageOpen.exe");
+				Assembly curAssembly = Assembly.LoadFrom(Path.Combine(Application.StartupPath, "ImageOpen.exe"));
 				string fullName = curAssembly.FullName;
 				int sub = curAssembly.FullName.IndexOf("=");
 				version = "ImageOpen " + fullName.Substring(sub+1,8);
@@ -554,7 +554,7 @@ namespace ImageOpen
 		private void menu_Open_IE_Click(object sender, EventArgs e)
 		{
 			string content = String.Format("<title>{0}</title><img src=\"{1}\" />", Path.GetFileName(this.dirs[index_image]), this.dirs[index_image]);
-			string fileName = @"c:\windows\temp\ImageOpen.html";
+			string fileName = Path.Combine(Path.GetTempPath(), "ImageOpen.html");
 			try
 			{
 	            if (File.Exists(fileName))
@@ -619,7 +619,7 @@ namespace ImageOpen
 			{
 				try
 				{
-					i = Image.FromFile(dirs[index_image-1]);
+					i = Image.FromFile(dirs[(index_image+dirs.Count-1)%dirs.Count]);
 					if (i != null) pictureBox1.Image = i;
 					else return;
 				}
@@ -646,7 +646,7 @@ namespace ImageOpen
 					return;
 				}
 				index_image--;
-				if (index_image == dirs.Count) index_image = 0;
+				if (index_image < 0) index_image = dirs.Count-1;
 			}
 		}
 		
@@ -696,7 +696,7 @@ namespace ImageOpen
 			{
 				try
 				{
-					i = Image.FromFile(dirs[index_image+1]);
+					i = Image.FromFile(dirs[(index_image+1)%dirs.Count]);
 					if (i != null) pictureBox1.Image = i;
 					else return;
 				}
@@ -722,7 +722,7 @@ namespace ImageOpen
 					menu_Previous.Enabled = false;
 					return;
 				}
-				if (index_image < 0) index_image = dirs.Count-1;
+				if (index_image == dirs.Count) index_image = 0;
 			}
 		}
 		
