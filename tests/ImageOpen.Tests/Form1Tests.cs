@@ -114,6 +114,7 @@ namespace ImageOpen.Tests
 		public void StartOnAFileShowsItInAWindowOfItsSize()
 		{
 			string jpg = Picture("a.jpg", 120, 80);
+			NotAPicture("notes.txt");
 			Start(jpg);
 			Assert.Equal(Title(jpg), form.Text);
 			Assert.Equal(new Size(120, 80), PictureBox.Image.Size);
@@ -122,7 +123,6 @@ namespace ImageOpen.Tests
 			Assert.False(Item("Previous").Enabled);
 
 			Picture("b.bmp", 50, 50);
-			NotAPicture("notes.txt");
 			Start(jpg);
 			Assert.True(Item("Next").Enabled);
 			Assert.True(Item("Previous").Enabled);
