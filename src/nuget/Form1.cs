@@ -341,6 +341,7 @@ namespace ImageOpen
 				}
 				try
 				{
+					strFileName = Path.GetFullPath(strFileName);
 					this.Text = Path.GetFileName(strFileName) + " - ImageOpen";
 					directoryName = Path.GetDirectoryName(strFileName);
 					dirs_temp = Directory.GetFiles(directoryName);

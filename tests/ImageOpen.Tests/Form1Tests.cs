@@ -126,6 +126,14 @@ namespace ImageOpen.Tests
 			Start(jpg);
 			Assert.True(Item("Next").Enabled);
 			Assert.True(Item("Previous").Enabled);
+
+			// A bare name, as given from the picture's own folder.
+			string current = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = folder;
+			Start("a.jpg");
+			Environment.CurrentDirectory = current;
+			Assert.Equal(new Size(120, 80), PictureBox.Image.Size);
+			Assert.Equal(new[] { Title("b.bmp") }, Click("Next"));
 		}
 
 		[Fact]
