@@ -64,7 +64,7 @@ namespace ImageOpen
 			{
 				Assembly curAssembly = Assembly.LoadFrom(Path.Combine(Application.StartupPath, "ImageOpen.exe"));
 				string fullName = curAssembly.FullName;
-				int sub = curAssembly.FullName.IndexOf("=");
+				int sub = fullName.IndexOf("=");
 				version = "ImageOpen " + fullName.Substring(sub+1,8);
 			}
 			catch {}
@@ -275,7 +275,7 @@ namespace ImageOpen
 		{
 			string sSelectedFile = "";
 			if (args.Length > 0) {
-				sSelectedFile = Convert.ToString(args[0]);
+				sSelectedFile = args[0];
 			}
 			
 			Application.EnableVisualStyles();
