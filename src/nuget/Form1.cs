@@ -298,8 +298,7 @@ namespace ImageOpen
 				{
 					if (i != null) i.Dispose();
 					dirs.Clear();
-					Size size = SystemInformation.PrimaryMonitorSize;
-					h = size.Height;
+					h = SystemInformation.PrimaryMonitorSize.Height;
 					w = SystemInformation.PrimaryMonitorSize.Width;
 					i = Image.FromFile(strFileName);
 					if (i != null) pictureBox1.Image = i;
@@ -404,8 +403,7 @@ namespace ImageOpen
 				{
 					if (i != null) i.Dispose();
 					dirs.Clear();
-					Size size = SystemInformation.PrimaryMonitorSize;
-					h = size.Height;
+					h = SystemInformation.PrimaryMonitorSize.Height;
 					w = SystemInformation.PrimaryMonitorSize.Width;
 					i = Image.FromFile(openFileDialog1.FileName);
 					if (i != null) pictureBox1.Image = i;
