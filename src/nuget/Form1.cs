@@ -292,7 +292,7 @@ namespace ImageOpen
 				strFileName = selectedFile;
 				double ratio;
 				string[] dirs_temp;
-				string ext_temp, file_temp;
+				string ext_temp;
 				int i_array;
 				try
 				{
@@ -357,11 +357,9 @@ namespace ImageOpen
 							}
 						}
 					}
-					file_temp = "";
 					for (i_array=0; i_array< dirs.Count; i_array++)
 					{
-						file_temp = dirs[i_array];
-						if (file_temp == strFileName)
+						if (dirs[i_array] == strFileName)
 						{
 							index_image = i_array;
 							break;
@@ -397,7 +395,7 @@ namespace ImageOpen
 			{
 				double ratio;
 				string[] dirs_temp;
-				string ext_temp, file_temp;
+				string ext_temp;
 				int i_array;
 				try
 				{
@@ -500,11 +498,9 @@ namespace ImageOpen
 							}
 						}
 					}
-					file_temp = "";
 					for (i_array=0; i_array< dirs.Count; i_array++)
 					{
-						file_temp = dirs[i_array];
-						if (file_temp == strFileName)
+						if (dirs[i_array] == strFileName)
 						{
 							index_image = i_array;
 							break;
